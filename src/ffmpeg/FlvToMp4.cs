@@ -1,0 +1,159 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
+
+namespace Common.ffmpeg
+{
+	public class FlvToMp4
+	{
+		private bool isFinished; //转换是否完成
+
+		public bool isExit;
+
+		private bool isErrorExit; //是否是错误的退出
+
+		public string progressStr = ""; //转换进度
+
+		private float progress; //转换的进度
+		private readonly string sourceFilePath = "";
+		private readonly string targetFilePath = "";
+		private readonly string ffmpegPath;
+		private long totalDuration;
+		private readonly Process process;
+
+		public FlvToMp4(string fromFilePath)
+		{
+			ffmpegPath = PublicConfig.FFMPEGFilePath;      //ffmpeg程序
+			process = new Process();
+			sourceFilePath = fromFilePath;
+			// Only the extension is dropped, so "a.flv" becomes "a.mp4" in the same folder.
+			targetFilePath = fromFilePath.Replace(new FileInfo(fromFilePath).Extension, string.Empty) + ".mp4";
+		}
+
+		private string BuildFileList(IEnumerable<string> o)
+		{
+			var stringBuilder = new StringBuilder();
+			foreach (string current in o) { 
+				stringBuilder.Append("file '" + current + "'" + Environment.NewLine);
+			}
+			return stringBuilder.ToString();
+		}
+
+		public void Start()
+		{
+			var thread = new Thread(this.RunConversion) {
+				IsBackground = true
+			};
+			thread.Start();
+		}
+
+		private void RunConversion()
+		{
+			NewC.CheckDownloadDir(targetFilePath);  //确保下载文件夹存在（因为用户下载路径可能修改为其他文件夹）
+			try
+			{
+				process.StartInfo.FileName = ffmpegPath;
+				process.StartInfo.Arguments = "" + "-i \"" + sourceFilePath + "\" \"" + targetFilePath + "\"";
+				process.StartInfo.UseShellExecute = false;
+				process.StartInfo.CreateNoWindow = true; //后台运行 不显示CMD的DOS窗口
+				process.StartInfo.RedirectStandardError = true; //开启重定向
+				process.Start();
+				var thread = new Thread(this.ReadProgress) {
+					IsBackground = true
+				};
+				thread.Start();
+				// Waits for the converter to end before Finish deletes the source file it reads
+				// from.
+				process.WaitForExit();
+				process.Close();
+				Finish();
+			}
+			catch (Exception)
+			{
+				// On any failure the reader loop is stopped, but the source file is kept and
+				// isExit stays false.
+				isFinished = (isErrorExit = true);
+			}
+		}
+
+		private void ReadProgress()
+		{
+			while (!this.isFinished)
+			{
+				try
+				{
+					string text = this.process.StandardError.ReadLine();
+					if (text != null)
+					{
+						MatchCollection matchCollection = Regex.Matches(text.ToLower(), "duration(.{0,15}),");
+						if (matchCollection.Count > 0)
+						{
+							// The first match inside "duration...," sets the total used as the
+							// divisor for every later "time=" line.
+							totalDuration = ToTimestamp(matchCollection[0].Groups[1].Value);
+						}
+						matchCollection = Regex.Matches(text.ToLower(), "time=(.{0,15})");
+						if (matchCollection.Count > 0)
+						{
+							long current = ToTimestamp(matchCollection[0].Groups[2].Value);
+							// If no duration line has been read yet, totalDuration is zero and the
+							// division yields infinity or NaN rather than throwing.
+							progress = (float)current / (float)totalDuration * 100f;
+							progressStr = string.Format(GetString(91926), current, totalDuration, progress);
+							if (matchCollection[0].ToString().Contains(GetString(91962)))
+							{
+								this.Finish();
+							}
+						}
+					}
+				}
+				catch
+				{
+				}
+				Thread.Sleep(10);
+			}
+		}
+
+		private void Finish()
+		{
+			// Both the conversion thread and the progress reader can call this, so the flag keeps
+			// the delete from running twice.
+			if (this.isFinished)
+			{
+				return;
+			}
+			this.isFinished = true;
+			// Retries the delete until it succeeds, since the converter may still hold the file;
+			// the loop stops early only when the application is exiting.
+			while (!PublicVar.IsExit)
+			{
+				try
+				{
+					File.Delete(sourceFilePath);
+					break;
+				}
+				catch
+				{
+				}
+			}
+			this.isExit = true;
+		}
+
+		private static long ToTimestamp(string value)
+		{
+			// The time text is joined onto a fixed date string, then shifted by eight hours before
+			// conversion.
+			DateTime time = Convert.ToDateTime("1970-1-1 0:0:0-" + value);
+			return NewC.ConvertDateTimeInt(time.AddHours(8));
+		}
+
+		private static string GetString(int id)
+		{
+			return (string)kq91sNYB8Aym3xoumo.MAH2x2cC0ut0C6aC7y.rY27bAGL6g(id);
+		}
+	}
+}

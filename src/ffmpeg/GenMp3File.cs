@@ -1,0 +1,173 @@
+using System;
+using System.Diagnostics;
+using System.Text.RegularExpressions;
+using System.Threading;
+
+namespace Common.ffmpeg
+{
+    /// <summary>
+    /// Runs one conversion on a background thread; callers poll isComplete, then read isError and
+    /// errStr. These fields are written from worker threads with no locking.
+    /// </summary>
+    public class GenMp3File
+    {
+        public bool isComplete;
+
+        public bool isError;
+
+        public string errStr;
+
+        public string progressStr;
+
+        public float progress;
+
+        private readonly string fromFile;
+
+        private readonly string saveFile;
+
+        private readonly string tool;
+
+        private long totalSeconds;
+
+        private readonly Process process;
+
+        public GenMp3File(string fromFilePath, string saveFilePath)
+        {
+            process = new Process();
+            errStr = "";
+            progressStr = "";
+            tool = PublicConfig.FFMPEGFilePath;
+            fromFile = fromFilePath;
+            saveFile = saveFilePath;
+        }
+
+        public void Start()
+        {
+            Thread thread = new Thread(run);
+            thread.IsBackground = true;
+            thread.Start();
+        }
+
+        private void run()
+        {
+            NewC.CheckDownloadDir(saveFile);
+            try
+            {
+                process.StartInfo.FileName = tool;
+                process.StartInfo.Arguments = "-i \"" + fromFile + "\" \"" + saveFile + "\"";
+                process.StartInfo.UseShellExecute = false;
+                process.StartInfo.CreateNoWindow = true;
+                process.StartInfo.RedirectStandardError = true;
+                process.Start();
+                // The monitor thread starts only after Start, because StandardError can be read
+                // only once the process is running.
+                Thread thread = new Thread(monitor);
+                thread.IsBackground = true;
+                thread.Start();
+                // Block until the tool exits so the output length check reads a finished file.
+                process.WaitForExit();
+                process.Close();
+                long num = 0L;
+                if (isOutputComplete(out num))
+                {
+                    progress = 100f;
+                    isComplete = true;
+                }
+                else
+                {
+                    // {0} is the source length and {1} the output length, both in seconds.
+                    errStr = Language.GetMsg("50138").Replace("{0}", totalSeconds.ToString()).Replace("{1}", num.ToString());
+                    isError = true;
+                    isComplete = true;
+                }
+            }
+            catch (Exception ex)
+            {
+                isError = true;
+                isComplete = true;
+                errStr = ex.Message;
+            }
+        }
+
+        private void monitor()
+        {
+            long num = 0L;
+            // Keeps reading until run sets isComplete. Any read or parse failure, such as a null
+            // line at end of stream, is swallowed and the loop retries after 10 ms.
+            while (!isComplete)
+            {
+                try
+                {
+                    string text = process.StandardError.ReadLine();
+                    MatchCollection matchCollection = Regex.Matches(text.ToLower(), "duration\\:\\s*((\\d{2}\\:?)+)");
+                    if (matchCollection.Count > 0)
+                    {
+                        // The duration line must be seen before time lines give a meaningful
+                        // percentage. With totalSeconds still 0, float division yields infinity or
+                        // NaN rather than throwing.
+                        totalSeconds = toSeconds(matchCollection[0].Groups[1].Value);
+                    }
+                    MatchCollection matchCollection2 = Regex.Matches(text.ToLower(), "time\\=\\s*((\\d{2}[\\:\\.]?)+)");
+                    if (matchCollection2.Count > 0)
+                    {
+                        num = toSeconds(matchCollection2[0].Groups[2].Value);
+                        progress = (float)num / (float)totalSeconds * 100f;
+                        progressStr = string.Format("{0}/{1} {2}%", num, totalSeconds, progress);
+                    }
+                }
+                catch
+                {
+                }
+                Thread.Sleep(10);
+            }
+        }
+
+        private bool isOutputComplete(out long num)
+        {
+            num = getOutputDuration();
+            // If either length is unknown (0), the check cannot be made and the output counts as
+            // complete.
+            if (num <= 0 || totalSeconds <= 0)
+            {
+                return true;
+            }
+            // Fails below 70%: 60 of 100 s is 60% and fails, while 70 of 100 s passes.
+            return !((float)num / (float)totalSeconds * 100f < 70f);
+        }
+
+        private long getOutputDuration()
+        {
+            string text;
+            // Reuses the same Process object with new arguments. Any failure returns 0, which
+            // isOutputComplete treats as complete.
+            try
+            {
+                process.StartInfo.FileName = tool;
+                process.StartInfo.Arguments = "-i \"" + saveFile;
+                process.StartInfo.UseShellExecute = false;
+                process.StartInfo.CreateNoWindow = true;
+                process.StartInfo.RedirectStandardError = true;
+                process.Start();
+                process.WaitForExit();
+                text = process.StandardError.ReadToEnd();
+                MatchCollection matchCollection = Regex.Matches(text.ToLower(), "duration\\:\\s*((\\d{2}\\:?)+)");
+                if (matchCollection.Count <= 0)
+                {
+                    return 0L;
+                }
+                return toSeconds(matchCollection[0].Groups[1].Value);
+            }
+            catch
+            {
+                return 0L;
+            }
+        }
+
+        private long toSeconds(string str)
+        {
+            // Prefixes "00:" to the captured time text before it is parsed as a DateTime.
+            str = "00:" + str;
+            return NewC.ConvertDateTimeInt(Convert.ToDateTime(str).AddHours(8.0));
+        }
+    }
+}
