@@ -1,10 +1,11 @@
 using System;
+using System.Runtime.Serialization;
 
 namespace Common
 {
     /// <summary>
-    /// Serializable attribute lets the exception cross serialization boundaries; no serialization
-    /// constructor is declared here.
+    /// Serializable attribute lets the exception cross serialization boundaries; the serialization
+    /// constructor below reads it back.
     /// </summary>
     [Serializable]
     public class ChineseCalendarException : Exception
@@ -24,6 +25,11 @@ namespace Common
         /// </summary>
         public ChineseCalendarException(string message, Exception innerException)
             : base(message, innerException)
+        {
+        }
+
+        protected ChineseCalendarException(SerializationInfo info, StreamingContext context)
+            : base(info, context)
         {
         }
     }

@@ -134,6 +134,7 @@ namespace Common
                 // Each save rewrites the full list. Write failures are ignored, so the file can
                 // lag behind memory.
                 string json = JsonToDictionary.ObjectToJson(_DownListInfoList);
+                NewC.CheckDownloadDir(PublicConfig.DownInfoPath);
                 File.WriteAllText(PublicConfig.DownInfoPath, json, Encoding.UTF8);
             }
             catch

@@ -3,7 +3,6 @@ using System.IO;
 using System.Text;
 using Newtonsoft.Json;
 using RestSharp;
-using Common.JsonForC;
 using System.Diagnostics;
 using System.Security.Cryptography;
 using System.Runtime.CompilerServices;
@@ -20,7 +19,7 @@ namespace Common
         {
             try
             {
-                string url = string.Format($"{PublicConfig.HttpProt}://comment.bilibili.com/{cid}.xml");
+                string url = string.Format($"{PublicConfig.HttpProt}comment.bilibili.com/{cid}.xml");
 
                 string response = NewC.GET_HTTP(url, "", false, "");
                 File.WriteAllText(saveFilePath, response, Encoding.UTF8);

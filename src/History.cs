@@ -101,6 +101,7 @@ namespace Common
                 // The map and the order list go to two separate files; if the second write fails
                 // the first is already written, and the error is swallowed.
                 text = (string)ToJson(PublicVar.Histroy);
+                NewC.CheckDownloadDir(PublicConfig.HistoryPath);
                 WriteText(PublicConfig.HistoryPath, text, GetEncoding());
                 text = (string)ToJson(PublicVar.HistoryList);
                 WriteText(PublicConfig.HistoryListPath, text, GetEncoding());

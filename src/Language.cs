@@ -37,6 +37,10 @@ namespace Common
         /// </summary>
         private static bool needLoadFile;
 
+        /// <summary>程序内的应用设置副本
+        /// </summary>
+        private static System.Collections.Specialized.NameValueCollection appSettings;
+
         /// <summary>获取键对应的文本值
         /// </summary>
 
@@ -190,8 +194,9 @@ namespace Common
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object GetAppSettings()
         {
-            // Writes to this collection change only the in-memory settings of the running process.
-            return System.Configuration.ConfigurationManager.AppSettings;
+            // A writable copy of the app settings, made once and kept for the life of the process;
+            // writes to it change only the in-memory settings of the running process.
+            return appSettings ?? (appSettings = new System.Collections.Specialized.NameValueCollection(System.Configuration.ConfigurationManager.AppSettings));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -10,7 +10,6 @@ using System.Web;
 using System.Threading;
 using System.Net;
 using System.Windows.Media.Imaging;
-using Common.Properties;
 using System.Drawing;
 using System.Runtime.CompilerServices;
 using Microsoft.Win32;
@@ -185,7 +184,7 @@ namespace Common
                     }
                 }
 
-                return o.Replace("", "").Replace("", "");
+                return o;
             }
             catch
             {
@@ -226,7 +225,7 @@ namespace Common
                     }
                 }
 
-                return o.Replace("", "").Replace("", "");
+                return o;
             }
             catch
             {
@@ -482,8 +481,8 @@ namespace Common
         public static string ToGB2312(string str)
         {
             #region ----/new
-            //匹配出源码中的所有中文字符的子串.
-            MatchCollection mc = Regex.Matches(str, "[^\x00-\xFF]+", RegexOptions.IgnoreCase | RegexOptions.Compiled);
+            //匹配出源码中所有 \uXXXX 形式的转义字符.
+            MatchCollection mc = Regex.Matches(str, @"\\u([0-9a-f]{2})([0-9a-f]{2})", RegexOptions.IgnoreCase | RegexOptions.Compiled);
 
             byte[] bts = new byte[2];
             //因中文字符串转为unicode编码后形式为: \u4ED6\u4EEC, 所以要再加个反斜线: \\u4ED6\\u4EEC 才能匹配

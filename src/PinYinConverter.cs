@@ -6,7 +6,7 @@ namespace Common
     /// <summary>
     /// 汉字转化为拼音的类
     /// </summary>
-    public static class PinYinConverter
+    public static partial class PinYinConverter
     {
         /// <summary>
         /// Sorted ascending and read in 12 blocks of 33 entries (396 in all); pyName holds the

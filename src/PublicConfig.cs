@@ -129,7 +129,7 @@ namespace Common
         /// <summary>
         /// 压缩/解压 工具路径
         /// </summary>
-        public static readonly string UnzipFilePath = Application.StartupPath + "7za.exe";
+        public static readonly string UnzipFilePath = Application.StartupPath + "\\7za.exe";
         /// <summary>
         /// 压缩/解压 程序更新地址
         /// </summary>
@@ -331,7 +331,7 @@ namespace Common
         /// <summary>
         /// 河蟹视频文件下载地址
         /// </summary>
-        public static string CloseFIPSUrl = MicrosoftScriptingMetadataUrlPath = "http://files.example" + "/dl/client/1.241.0.0/nfp/CloseFIPS.exe?ts=" + new Random().NextDouble().ToString();
+        public static string CloseFIPSUrl = "http://files.example" + "/dl/client/1.241.0.0/nfp/CloseFIPS.exe?ts=" + new Random().NextDouble().ToString();
         /// <summary>
         /// bilibili登陆cookie保存地址
         /// </summary>
@@ -348,7 +348,7 @@ namespace Common
                 {
                     if (_BilibiliCookie == "" && File.Exists(BilibiliCookieFilePath))
                     {
-                        _BilibiliCookie = File.ReadAllText(BilibiliCookieFilePath, Encoding.UTF8);
+                        _BilibiliCookie = Aes.Decrypt_AES(File.ReadAllText(BilibiliCookieFilePath, Encoding.UTF8));
                     }
 
                 }
@@ -364,6 +364,7 @@ namespace Common
                 _BilibiliCookie = value;
                 try
                 {
+                    NewC.CheckDownloadDir(BilibiliCookieFilePath);
                     File.WriteAllText(BilibiliCookieFilePath, Aes.Encrypt_AES(value), Encoding.UTF8);
                 }
                 catch

@@ -110,9 +110,9 @@ namespace Common.ffmpeg
         private string GetFFmpegfileInfo(List<string> o)
         {
             var sb = new StringBuilder();
-            // Each entry is written as "file <path>" without quotes, as the concat list format
-            // expects.
-            foreach (var item in o) sb.Append("file " + item + Environment.NewLine);
+            // Each entry is written as "file '<path>'", quoted so that the concat list format reads
+            // a "\" or a space in the path as it is.
+            foreach (var item in o) sb.Append("file '" + item + "'" + Environment.NewLine);
 
             return sb.ToString();
         }

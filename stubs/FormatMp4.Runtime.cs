@@ -1,0 +1,9 @@
+// Stand-in for the obfuscator's hook that FormatMp4's constructor calls: a partial method with no
+// body, so the call compiles away.
+namespace Common.ffmpeg
+{
+    public partial class FormatMp4
+    {
+        static partial void BayuRbHbP3rO8PoX98W(FormatMp4 o);
+    }
+}
