@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace Common.lang
 {
     /// <summary>
-    /// Holds the 英文 table as a single static dictionary, built once per AppDomain on first
+    /// Holds the English table as a single static dictionary, built once per AppDomain on first
     /// access to the class. Its texts are not in this source, so it starts empty.
     /// </summary>
     public static class En_us

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 namespace Common.lang
 {
     /// <summary>
-    /// Holds the 简体中文 table as a single static dictionary, built once per AppDomain on first
-    /// access to the class. Its texts are not in this source, so it starts empty.
+    /// Holds the Simplified Chinese table as a single static dictionary, built once per AppDomain
+    /// on first access to the class. Its texts are not in this source, so it starts empty.
     /// </summary>
     public static class Zh_cn
     {

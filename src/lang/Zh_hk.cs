@@ -3,8 +3,9 @@ using System.Collections.Generic;
 namespace Common.lang
 {
     /// <summary>
-    /// Holds the 香港繁体中文 table as a single static dictionary, built once per AppDomain on first
-    /// access to the class. Its texts are not in this source, so it starts empty.
+    /// Holds the Traditional Chinese (Hong Kong) table as a single static dictionary, built once
+    /// per AppDomain on first access to the class. Its texts are not in this source, so it starts
+    /// empty.
     /// </summary>
     public static class Zh_hk
     {
