@@ -32,7 +32,8 @@ namespace Common
             {
                 // The file is read whenever the list is empty, not only once, so an emptied list
                 // is reloaded from disk on the next read. A missing file leaves it empty, and read
-                // or parse errors are swallowed.
+                // or parse errors are swallowed. The reload takes the list's lock, as Set and Del do.
+                lock (_lockList)
                 if (_DownListInfoList.Count == 0)
                 {
                     try
@@ -86,7 +87,7 @@ namespace Common
             {
                 Monitor.Exit(_lockList);
             }
-            // The whole list is written out after the lock has been released.
+            // The whole list is written out after the lock has been released; the save takes it again.
             SvaeTaskInfoList();
         }
 
@@ -131,11 +132,14 @@ namespace Common
         {
             try
             {
-                // Each save rewrites the full list. Write failures are ignored, so the file can
-                // lag behind memory.
-                string json = JsonToDictionary.ObjectToJson(_DownListInfoList);
-                NewC.CheckDownloadDir(PublicConfig.DownInfoPath);
-                File.WriteAllText(PublicConfig.DownInfoPath, json, Encoding.UTF8);
+                // Each save rewrites the full list under the lock, so that no Set or Del changes it
+                // meanwhile. Write failures are ignored, so the file can lag behind memory.
+                lock (_lockList)
+                {
+                    string json = JsonToDictionary.ObjectToJson(_DownListInfoList);
+                    NewC.CheckDownloadDir(PublicConfig.DownInfoPath);
+                    File.WriteAllText(PublicConfig.DownInfoPath, json, Encoding.UTF8);
+                }
             }
             catch
             { }

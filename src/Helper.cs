@@ -45,7 +45,7 @@ namespace Common
         {
             try
             {
-                Process process = new Process();
+                using Process process = new Process();
                 process.StartInfo.FileName = PublicConfig.Danmu2AssFilePath;
                 // Quoted so a path containing spaces reaches the converter as one argument.
                 process.StartInfo.Arguments = "\"" + xmlPath + "\"";

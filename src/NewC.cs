@@ -433,9 +433,13 @@ namespace Common
                     mHttpWebRequest.Referer = url;
                     mHttpWebRequest.CookieContainer = new CookieContainer();
                     mHttpWebRequest.ReadWriteTimeout = 120000;
+                    // A part file left by an earlier attempt is resumed from its end; it is appended
+                    // to only when the server answers with that range, and closed even when the
+                    // transfer breaks off.
+                    if (File.Exists(filePath + ".part")) mHttpWebRequest.AddRange(new FileInfo(filePath + ".part").Length);
                     using (var mHttpWebResponse = (HttpWebResponse)mHttpWebRequest.GetResponse())
                     {
-                        var os = new FileStream(filePath + ".part", File.Exists(filePath + ".part") ? FileMode.Append : FileMode.Create);
+                        using var os = new FileStream(filePath + ".part", mHttpWebResponse.StatusCode == HttpStatusCode.PartialContent ? FileMode.Append : FileMode.Create);
                         Stream reader = mHttpWebResponse.GetResponseStream();
                         byte[] bytes = new byte[10240];
 
@@ -758,7 +762,7 @@ namespace Common
             {
                 PName = PName.Substring(0, 40);
             }
-            return string.Format(@"{0}\({1})({2}).flv", string.IsNullOrEmpty(dirPath) ? PublicConfig.DownloadDir : dirPath, GetFileName(P, Name, PName), Av, P, Extension);
+            return string.Format(@"{0}\({1})({2}).{4}", string.IsNullOrEmpty(dirPath) ? PublicConfig.DownloadDir : dirPath, GetFileName(P, Name, PName), Av, P, Extension);
             #endregion
         }
         /// <summary>
@@ -1053,6 +1057,11 @@ namespace Common
             return dic.ContainsKey(key) ? dic[key] : "";
         }
         /// <summary>
+        /// 释放GetHbitmap所得的GDI位图句柄
+        /// </summary>
+        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
+        /// <summary>
         /// 图片转换
         /// </summary>
         /// <param name="bitmap"></param>
@@ -1065,7 +1074,9 @@ namespace Common
             {
                 var hBitmap = bitmap.GetHbitmap();
 
-                return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                var source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                DeleteObject(hBitmap);
+                return source;
             }
             catch
             {
@@ -1089,6 +1100,7 @@ namespace Common
 
             ImageSource newSource = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero,
                 Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+            DeleteObject(hBitmap);
 
             bitmap.Dispose();
             if (delFile)
@@ -1217,8 +1229,8 @@ namespace Common
             {
                 return null;
             }
-            var ms = new MemoryStream(bytes);
-            var img = Image.FromStream(ms);
+            using var ms = new MemoryStream(bytes);
+            using var img = Image.FromStream(ms);
 
             if (CutEllipse)
             {
@@ -1228,7 +1240,7 @@ namespace Common
                 var rect = new Rectangle(0, 0, img.Width, img.Height);
 
                 //创建一个空的Bitmap,宽高设置为你要截取的区域的宽高
-                var bmpOut = new Bitmap(size.Width, size.Height);
+                using var bmpOut = new Bitmap(size.Width, size.Height);
 
                 using (var g = Graphics.FromImage(bmpOut))
                 using (var brush = new TextureBrush(img, WrapMode.Clamp, rect))

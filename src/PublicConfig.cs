@@ -85,7 +85,7 @@ namespace Common
         /// <summary>
         /// 下载内核更新地址
         /// </summary>
-        public static readonly string UpdateUrl = "http://files.example/dl/client/0.233.0/hd?uuid=DownkyiUserUpdate&from=updatecore&ts=" + RandomMinute;
+        public static readonly string UpdateUrl = "https://files.example/dl/client/0.233.0/hd?uuid=DownkyiUserUpdate&from=updatecore&ts=" + RandomMinute;
         /// <summary>
         /// 下载对列通知地址
         /// </summary>
@@ -107,7 +107,7 @@ namespace Common
         /// <summary>
         /// 分析时候下载地址前缀
         /// </summary>
-        public static string DownloadUrlStart = "http?://.*";//有些时候，会强制使用https协议，所以下载地址前缀用正则表达式了，以适应强制https时的情况
+        public static string DownloadUrlStart = "https?://.*";//有些时候，会强制使用https协议，所以下载地址前缀用正则表达式了，以适应强制https时的情况
 
 
         /// <summary>
@@ -125,7 +125,7 @@ namespace Common
         /// <summary>
         /// FFMPEG 更新地址
         /// </summary>
-        public static string FFMPEGUpdateUrlPath = "http://files.example" + "/dl/client/1.245.0.0/ff/ffmpeg.7z?ts=" + RandomMinute;
+        public static string FFMPEGUpdateUrlPath = "https://files.example" + "/dl/client/1.245.0.0/ff/ffmpeg.7z?ts=" + RandomMinute;
         /// <summary>
         /// 压缩/解压 工具路径
         /// </summary>
@@ -133,7 +133,7 @@ namespace Common
         /// <summary>
         /// 压缩/解压 程序更新地址
         /// </summary>
-        public static readonly string UnzipUrlPath = "http://files.example" + "/dl/client/0.0.0.0/7za.exe?ts=" + RandomMinute;
+        public static readonly string UnzipUrlPath = "https://files.example" + "/dl/client/0.0.0.0/7za.exe?ts=" + RandomMinute;
         /// <summary>
         /// FFMPEG 工具MD5
         /// </summary>
@@ -173,7 +173,7 @@ namespace Common
         /// <summary>
         /// 弹幕转换工具更新地址
         /// </summary>
-        public static string MicrosoftScriptingMetadataUrlPath = "http://files.example" + "/dl/client/1.241.0.0/md/Microsoft.ScriptingMetadata.dll?ts=" + RandomMinute;
+        public static string MicrosoftScriptingMetadataUrlPath = "https://files.example" + "/dl/client/1.241.0.0/md/Microsoft.ScriptingMetadata.dll?ts=" + RandomMinute;
         /// <summary>
         /// 背景基本信息存放地址
         /// </summary>
@@ -234,8 +234,8 @@ namespace Common
         /// CurlSSL工具MD5
         /// </summary>
         public static string CurlSSLMd5 = "ef000df1f7ab039a419128b8e1bb86cc";
-        public static string CurlDownUrl = "http://files.example" + "/dl/client/1.241.0.0/cu/Curl.exe?ts=" + RandomMinute; 
-        public static string CurlSSLDownUrl = "http://files.example" + "/dl/client/1.241.0.0/cu/CurlSSL.exe?ts=" + RandomMinute;
+        public static string CurlDownUrl = "https://files.example" + "/dl/client/1.241.0.0/cu/Curl.exe?ts=" + RandomMinute; 
+        public static string CurlSSLDownUrl = "https://files.example" + "/dl/client/1.241.0.0/cu/CurlSSL.exe?ts=" + RandomMinute;
         public static bool CurlDownType = false;
         /// <summary>
         /// 是否强制以代理网站下载
@@ -331,7 +331,7 @@ namespace Common
         /// <summary>
         /// 河蟹视频文件下载地址
         /// </summary>
-        public static string CloseFIPSUrl = "http://files.example" + "/dl/client/1.241.0.0/nfp/CloseFIPS.exe?ts=" + new Random().NextDouble().ToString();
+        public static string CloseFIPSUrl = "https://files.example" + "/dl/client/1.241.0.0/nfp/CloseFIPS.exe?ts=" + new Random().NextDouble().ToString();
         /// <summary>
         /// bilibili登陆cookie保存地址
         /// </summary>
@@ -415,20 +415,18 @@ namespace Common
         {
             get
             {
-                string t = _LogData;
-                _LogData = "";
-                return t;
+                return System.Threading.Interlocked.Exchange(ref _LogData, "");
             }
 
             set
             {
                 if (ShowLog)
                 {
-                    while (_LogData != "")
+                    // Waits for the reader to take the previous entry; one writer at a time gets the empty slot.
+                    while (System.Threading.Interlocked.CompareExchange(ref _LogData, value, "") != "")
                     {
                         System.Threading.Thread.Sleep(10);
                     }
-                    _LogData = value;
                 }
             }
         }
@@ -491,7 +489,7 @@ namespace Common
         /// <summary>
         /// 自动下载核心文件
         /// </summary>
-        public static Dictionary<string, string> QA_AutoRepairDown = new Dictionary<string, string>() { { "您已安装的ffmpeg版本过低", "http://files.example/dl/client/0.233.0/hd?uuid=DownkyiUserUpdate&from=updatecore&ts=" + Random }, { "Error opening output file", "http://files.example" + "/dl/client/1.241.0.0/nfp/CloseFIPS.exe?ts=" + Random } };
+        public static Dictionary<string, string> QA_AutoRepairDown = new Dictionary<string, string>() { { "您已安装的ffmpeg版本过低", "https://files.example/dl/client/0.233.0/hd?uuid=DownkyiUserUpdate&from=updatecore&ts=" + Random }, { "Error opening output file", "https://files.example" + "/dl/client/1.241.0.0/nfp/CloseFIPS.exe?ts=" + Random } };
         /// <summary>
         /// 进行自动修复后可以自动启用
         /// </summary>
@@ -527,7 +525,7 @@ namespace Common
         /// <summary>
         /// FFMPEG工具MD5
         /// </summary>
-        public static readonly string FFMPEGFileMD5Url = "http://files.example" + "/dl/client/1.245.0.0/ff/ffmpeg.md5?ts=" + RandomMinute;
+        public static readonly string FFMPEGFileMD5Url = "https://files.example" + "/dl/client/1.245.0.0/ff/ffmpeg.md5?ts=" + RandomMinute;
         /// <summary>
         /// 获取1080P Key  一般用于下载
         /// </summary>

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -14,7 +15,7 @@ namespace Common.ffmpeg
 
 		public bool isExit;
 
-		private bool isErrorExit; //是否是错误的退出
+		public bool isErrorExit; //是否是错误的退出
 
 		public string progressStr = ""; //转换进度
 
@@ -31,7 +32,7 @@ namespace Common.ffmpeg
 			process = new Process();
 			sourceFilePath = fromFilePath;
 			// Only the extension is dropped, so "a.flv" becomes "a.mp4" in the same folder.
-			targetFilePath = fromFilePath.Replace(new FileInfo(fromFilePath).Extension, string.Empty) + ".mp4";
+			targetFilePath = Path.ChangeExtension(fromFilePath, ".mp4");
 		}
 
 		private string BuildFileList(IEnumerable<string> o)
@@ -67,16 +68,17 @@ namespace Common.ffmpeg
 				};
 				thread.Start();
 				// Waits for the converter to end before Finish deletes the source file it reads
-				// from.
+				// from; a converter that failed leaves it in place.
 				process.WaitForExit();
+				isErrorExit = process.ExitCode != 0;
 				process.Close();
 				Finish();
 			}
 			catch (Exception)
 			{
-				// On any failure the reader loop is stopped, but the source file is kept and
-				// isExit stays false.
-				isFinished = (isErrorExit = true);
+				// On any failure the reader loop is stopped and the source file is kept; isExit
+				// and isErrorExit tell the caller.
+				isExit = isFinished = (isErrorExit = true);
 			}
 		}
 
@@ -99,7 +101,7 @@ namespace Common.ffmpeg
 						matchCollection = Regex.Matches(text.ToLower(), "time=(.{0,15})");
 						if (matchCollection.Count > 0)
 						{
-							long current = ToTimestamp(matchCollection[0].Groups[2].Value);
+							long current = ToTimestamp(matchCollection[0].Groups[1].Value);
 							// If no duration line has been read yet, totalDuration is zero and the
 							// division yields infinity or NaN rather than throwing.
 							progress = (float)current / (float)totalDuration * 100f;
@@ -128,8 +130,9 @@ namespace Common.ffmpeg
 			}
 			this.isFinished = true;
 			// Retries the delete until it succeeds, since the converter may still hold the file;
-			// the loop stops early only when the application is exiting.
-			while (!PublicVar.IsExit)
+			// the loop stops early only when the application is exiting. After a failed
+			// conversion the source is not deleted.
+			while (!PublicVar.IsExit && !isErrorExit)
 			{
 				try
 				{
@@ -145,10 +148,8 @@ namespace Common.ffmpeg
 
 		private static long ToTimestamp(string value)
 		{
-			// The time text is joined onto a fixed date string, then shifted by eight hours before
-			// conversion.
-			DateTime time = Convert.ToDateTime("1970-1-1 0:0:0-" + value);
-			return NewC.ConvertDateTimeInt(time.AddHours(8));
+			// The "hh:mm:ss.xx" inside the captured text, in whole seconds.
+			return (long)TimeSpan.Parse(Regex.Match(value, @"\d+:\d{2}:\d{2}(\.\d+)?").Value, CultureInfo.InvariantCulture).TotalSeconds;
 		}
 
 		private static string GetString(int id)

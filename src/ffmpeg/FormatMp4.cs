@@ -85,6 +85,7 @@ namespace Common.ffmpeg
                 reader.Start();
 
                 this.process.WaitForExit();
+                this.isError = this.process.ExitCode != 0;
                 this.process.Close();
                 this.Finish();
             }
@@ -142,10 +143,12 @@ namespace Common.ffmpeg
                 return;
             }
 
-            // If the converter produced no file at the original path, the original is moved back
-            // from its temporary name; otherwise the temporary copy is deleted.
-            if (!File.Exists(this.sourceFilePath))
+            // If the converter failed or produced no file at the original path, what it left there
+            // is deleted and the original is moved back from its temporary name; otherwise the
+            // temporary copy is deleted.
+            if (this.isError || !File.Exists(this.sourceFilePath))
             {
+                File.Delete(this.sourceFilePath);
                 File.Move(this.backupFilePath, this.sourceFilePath);
             }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using System.Threading;
 
@@ -110,7 +111,7 @@ namespace Common.ffmpeg
                     MatchCollection matchCollection2 = Regex.Matches(text.ToLower(), "time\\=\\s*((\\d{2}[\\:\\.]?)+)");
                     if (matchCollection2.Count > 0)
                     {
-                        num = toSeconds(matchCollection2[0].Groups[2].Value);
+                        num = toSeconds(matchCollection2[0].Groups[1].Value);
                         progress = (float)num / (float)totalSeconds * 100f;
                         progressStr = string.Format("{0}/{1} {2}%", num, totalSeconds, progress);
                     }
@@ -138,18 +139,21 @@ namespace Common.ffmpeg
         private long getOutputDuration()
         {
             string text;
-            // Reuses the same Process object with new arguments. Any failure returns 0, which
+            // A Process of its own, so that the monitor thread, still reading the first one's
+            // error stream, takes none of its lines. Any failure returns 0, which
             // isOutputComplete treats as complete.
+            Process process = new Process();
             try
             {
                 process.StartInfo.FileName = tool;
-                process.StartInfo.Arguments = "-i \"" + saveFile;
+                process.StartInfo.Arguments = "-i \"" + saveFile + "\"";
                 process.StartInfo.UseShellExecute = false;
                 process.StartInfo.CreateNoWindow = true;
                 process.StartInfo.RedirectStandardError = true;
                 process.Start();
-                process.WaitForExit();
+                // Read before waiting, so that a full pipe cannot hold the tool up.
                 text = process.StandardError.ReadToEnd();
+                process.WaitForExit();
                 MatchCollection matchCollection = Regex.Matches(text.ToLower(), "duration\\:\\s*((\\d{2}\\:?)+)");
                 if (matchCollection.Count <= 0)
                 {
@@ -165,9 +169,8 @@ namespace Common.ffmpeg
 
         private long toSeconds(string str)
         {
-            // Prefixes "00:" to the captured time text before it is parsed as a DateTime.
-            str = "00:" + str;
-            return NewC.ConvertDateTimeInt(Convert.ToDateTime(str).AddHours(8.0));
+            // The captured "hh:mm:ss" (or "hh:mm:ss.xx") in whole seconds.
+            return (long)TimeSpan.Parse(str, CultureInfo.InvariantCulture).TotalSeconds;
         }
     }
 }

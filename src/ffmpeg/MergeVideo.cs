@@ -283,7 +283,7 @@ namespace Common.ffmpeg
 
                     //匹配合并大小
                     var matches = Regex.Matches(cmdMsg.ToLower(),
-                        @"((?<=^size=|\ssize=))\s*([^ ]+)");
+                        @"((?<=^size=|\ssize=))\s*(\d+)");
 
                     if (matches.Count == 0)
                     {
@@ -297,7 +297,7 @@ namespace Common.ffmpeg
                     if (matches.Count > 0)
                     {
                         //合并大小
-                        var mergeSize = Convert.ToInt64(matches[0].Groups[1].Value);
+                        var mergeSize = Convert.ToInt64(matches[0].Groups[2].Value);
 
                         //100%
                         progress = (float) mergeSize / totalSize * 100;

@@ -96,7 +96,7 @@ public static class Ja_jp
             { "lang.screenMonitorSize", "画面サイズ" },
             { "lang.screenMonitorSize.desc", "画面拡大" },
             { "lang.smallSizeText", "小" },
-            { "lang.middleSizeText", "画面拡大" },
+            { "lang.middleSizeText", "中" },
             { "lang.largeSizeText", "大(推奨)" },
 
             { "tvSettings.dialog.message", "アドオンカスタムの対象を指定してください" },

@@ -52,6 +52,42 @@ namespace Common.Tests
         }
 
         [Fact]
+        public void DownFileResumesItsPartFile()
+        {
+            // The first answer breaks off after "file "; the retry asks for the rest by range.
+            int calls = 0;
+            using (var server = new LocalServer(r =>
+            {
+                if (++calls == 1)
+                {
+                    var cut = new LocalServer.Response("9\r\nfile ");
+                    cut.Headers["Transfer-Encoding"] = "chunked";
+                    return cut;
+                }
+                return new LocalServer.Response("body", 206);
+            }))
+            {
+                var path = Path.Combine(Application.StartupPath, "Download", Guid.NewGuid().ToString("N"), "a.bin");
+                NewC.DownFile(server.Url + "a.bin", path, 1);
+
+                Assert.Equal("bytes=5-", server.Requests[1].Headers["Range"]);
+                Assert.Equal("file body", File.ReadAllText(path));
+            }
+
+            // A server that sends the whole file in spite of the range replaces the part file.
+            using (var server = new LocalServer(r => new LocalServer.Response("file body")))
+            {
+                var path = Path.Combine(Application.StartupPath, "Download", Guid.NewGuid().ToString("N"), "a.bin");
+                Directory.CreateDirectory(Path.GetDirectoryName(path));
+                File.WriteAllText(path + ".part", "file ");
+                NewC.DownFile(server.Url + "a.bin", path);
+
+                Assert.Equal("bytes=5-", server.Requests[0].Headers["Range"]);
+                Assert.Equal("file body", File.ReadAllText(path));
+            }
+        }
+
+        [Fact]
         public void GetFileLengthAsksOncePerPath()
         {
             using (var server = new LocalServer(r => new LocalServer.Response("12345")))

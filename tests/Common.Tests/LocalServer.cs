@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Diagnostics;
 using System.Net;
+using System.Net.Security;
 using System.Net.Sockets;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading;
 
@@ -10,7 +13,8 @@ namespace Common.Tests
 {
     /// <summary>
     /// A small HTTP server on 127.0.0.1 for the tests: one request a connection, answered by the
-    /// handler. It also serves as a proxy, since it takes any request target as it comes.
+    /// handler. It also serves as a proxy, since it takes any request target as it comes, and
+    /// answers a CONNECT by speaking TLS with <see cref="Certificate"/> in the tunnel.
     /// </summary>
     public sealed class LocalServer : IDisposable
     {
@@ -65,7 +69,7 @@ namespace Common.Tests
             }
         }
 
-        private void Answer(NetworkStream stream)
+        private void Answer(Stream stream)
         {
             var request = new Request();
             string line = ReadLine(stream);
@@ -89,8 +93,22 @@ namespace Common.Tests
                 Requests.Add(request);
             }
 
+            if (request.Method == "CONNECT")
+            {
+                var established = Encoding.ASCII.GetBytes("HTTP/1.1 200 Connection established\r\n\r\n");
+                stream.Write(established, 0, established.Length);
+                using (var tls = new SslStream(stream))
+                {
+                    tls.AuthenticateAsServer(Certificate);
+                    Answer(tls);
+                }
+                return;
+            }
+
             var response = handler(request);
-            var head = new StringBuilder("HTTP/1.1 " + response.Status + " X\r\nConnection: close\r\nContent-Length: " + response.Body.Length + "\r\n");
+            var head = new StringBuilder("HTTP/1.1 " + response.Status + " X\r\nConnection: close\r\n");
+            // A chunked body is sent as the handler wrote it, cut short or not.
+            if (!response.Headers.ContainsKey("Transfer-Encoding")) head.Append("Content-Length: " + response.Body.Length + "\r\n");
             foreach (var header in response.Headers)
             {
                 head.Append(header.Key + ": " + header.Value + "\r\n");
@@ -110,6 +128,35 @@ namespace Common.Tests
                 if (b != '\r') line.Append((char)b);
             }
             return line.ToString();
+        }
+
+        private static X509Certificate2 certificate;
+
+        /// <summary>
+        /// A self-signed certificate for files.example, made with openssl on first use (in the form
+        /// Mono reads); the tests that go through the tunnel trust it alone.
+        /// </summary>
+        public static X509Certificate2 Certificate
+        {
+            get
+            {
+                if (certificate == null)
+                {
+                    var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+                    Directory.CreateDirectory(dir);
+                    OpenSsl(dir, "req -x509 -newkey rsa:2048 -nodes -days 1 -subj /CN=files.example -keyout key.pem -out cert.pem");
+                    OpenSsl(dir, "pkcs12 -export -in cert.pem -inkey key.pem -out cert.pfx -passout pass: -certpbe PBE-SHA1-3DES -keypbe PBE-SHA1-3DES -macalg sha1");
+                    certificate = new X509Certificate2(Path.Combine(dir, "cert.pfx"), "");
+                }
+                return certificate;
+            }
+        }
+
+        private static void OpenSsl(string dir, string arguments)
+        {
+            var process = Process.Start(new ProcessStartInfo("openssl", arguments) { WorkingDirectory = dir, UseShellExecute = false, RedirectStandardError = true });
+            process.StandardError.ReadToEnd();
+            process.WaitForExit();
         }
 
         public void Dispose()

@@ -49,6 +49,29 @@ namespace Common.Tests
             return output.Trim();
         }
 
+        /// <summary>
+        /// Runs the action with OrderExe/ffmpeg.exe swapped for a bash script, or for nothing.
+        /// </summary>
+        private static void WithConverter(string script, Action action)
+        {
+            var moved = PublicConfig.FFMPEGFilePath + ".away";
+            File.Move(PublicConfig.FFMPEGFilePath, moved);
+            try
+            {
+                if (script != null)
+                {
+                    File.WriteAllText(PublicConfig.FFMPEGFilePath, "#!/bin/bash\n" + script + "\n");
+                    Run("chmod", "+x \"" + PublicConfig.FFMPEGFilePath.Replace('\\', '/') + "\"");
+                }
+                action();
+            }
+            finally
+            {
+                File.Delete(PublicConfig.FFMPEGFilePath);
+                File.Move(moved, PublicConfig.FFMPEGFilePath);
+            }
+        }
+
         private static double Duration(string path)
         {
             return double.Parse(Run("ffprobe", "-v error -show_entries format=duration -of csv=p=0 \"" + path + "\""), CultureInfo.InvariantCulture);
@@ -74,6 +97,28 @@ namespace Common.Tests
         }
 
         [Fact]
+        public void FlvToMp4KeepsTheFlvWhenFfmpegFails()
+        {
+            var flv = Path.Combine(dir, "broken.flv");
+            File.WriteAllText(flv, "not a video");
+            var job = new FlvToMp4(flv);
+            job.Start();
+            WaitFor(() => job.isExit);
+            Assert.True(job.isErrorExit);
+            Assert.True(File.Exists(flv));
+
+            // No converter at all: the job still ends, as failed.
+            WithConverter(null, () =>
+            {
+                job = new FlvToMp4(flv);
+                job.Start();
+                WaitFor(() => job.isExit);
+            });
+            Assert.True(job.isErrorExit);
+            Assert.True(File.Exists(flv));
+        }
+
+        [Fact]
         public void FormatMp4PutsTheOriginalBackWhenFfmpegFails()
         {
             // Its ffmpeg arguments are hidden texts, which ffmpeg refuses.
@@ -85,6 +130,52 @@ namespace Common.Tests
 
             Assert.Equal(bytes, File.ReadAllBytes(mp4));
             Assert.Single(Directory.GetFiles(dir));
+
+            // A converter that fails after writing part of its output.
+            WithConverter("echo partial > '" + mp4 + "'; exit 1", () =>
+            {
+                job = new FormatMp4(mp4);
+                job.Start();
+                WaitFor(() => job.isExit);
+            });
+            Assert.True(job.isError);
+            Assert.Equal(bytes, File.ReadAllBytes(mp4));
+            Assert.Single(Directory.GetFiles(dir));
+        }
+
+        /// <summary>
+        /// The wrappers read ffmpeg's duration, time and size lines. This converter prints them and
+        /// writes nothing; asked only for an output's length ("-i" and a path), it first prints more
+        /// than a pipe holds, then a length of 2 of the 10 seconds.
+        /// </summary>
+        [Fact]
+        public void ProgressAndOutputLengthAreReadFromFfmpeg()
+        {
+            const string converter = "if [ $# -eq 2 ]; then head -c 100000 /dev/zero | tr '\\0' ' ' >&2; echo '  Duration: 00:00:02.00, start: 0.000000' >&2; exit 1; fi\n"
+                + "echo '  Duration: 00:00:10.00, start: 0.000000, bitrate: 1 kb/s' >&2\n"
+                + "echo 'frame=    1 fps=0.0 q=0.0 size=       2kB time=00:00:05.00 bitrate=   1.0kbits/s speed=1x' >&2\n"
+                + "sleep 0.5\n";
+            var input = Path.Combine(dir, "in.flv");
+            File.WriteAllText(input, "");
+            WithConverter(converter, () =>
+            {
+                var flv = new FlvToMp4(input);
+                flv.Start();
+                WaitFor(() => flv.isExit);
+                // Its progress format is a hidden text, which the stand-in gives as its id.
+                Assert.Equal("91926", flv.progressStr);
+
+                var mp3 = new GenMp3File(input, Path.Combine(dir, "short.mp3"));
+                mp3.Start();
+                WaitFor(() => mp3.isComplete);
+                Assert.Equal("5/10 50%", mp3.progressStr);
+                Assert.True(mp3.isError, "2 of 10 seconds counts as cut short");
+
+                var merge = new MergeVideo(input, Path.Combine(dir, "merged.mp4"), 10240);
+                merge.Start();
+                WaitFor(() => merge.isComplete);
+                Assert.StartsWith("[合并文件]当前合并大小:2KB 总计:10240KB", merge.progressStr);
+            });
         }
 
         [Fact]
@@ -162,16 +253,20 @@ namespace Common.Tests
             {
                 var proxy = WebRequest.DefaultWebProxy;
                 WebRequest.DefaultWebProxy = new WebProxy(server.Url);
+                // The published MD5 comes over TLS, through a tunnel to files.example.
+                ServicePointManager.ServerCertificateValidationCallback = (s, c, ch, e) => c.GetCertHashString() == LocalServer.Certificate.GetCertHashString();
                 try
                 {
                     // Empty, the published MD5 is asked for at its URL.
                     PublicConfig.FFMPEGFileMD5 = string.Empty;
                     Assert.True(NewC.FfmpegIsReady());
-                    Assert.StartsWith("http://files.example/dl/client/1.245.0.0/ff/ffmpeg.md5", server.Requests[0].Target);
+                    Assert.Equal("CONNECT files.example:443", server.Requests[0].Method + " " + server.Requests[0].Target);
+                    Assert.StartsWith("/dl/client/1.245.0.0/ff/ffmpeg.md5?ts=", server.Requests[1].Target);
                 }
                 finally
                 {
                     WebRequest.DefaultWebProxy = proxy;
+                    ServicePointManager.ServerCertificateValidationCallback = null;
                 }
             }
 
@@ -179,16 +274,7 @@ namespace Common.Tests
             Assert.False(NewC.FfmpegIsReady());
 
             PublicConfig.FFMPEGFileMD5 = md5;
-            var moved = PublicConfig.FFMPEGFilePath + ".away";
-            File.Move(PublicConfig.FFMPEGFilePath, moved);
-            try
-            {
-                Assert.False(NewC.FfmpegIsReady());
-            }
-            finally
-            {
-                File.Move(moved, PublicConfig.FFMPEGFilePath);
-            }
+            WithConverter(null, () => Assert.False(NewC.FfmpegIsReady()));
             Assert.True(NewC.FfmpegIsReady());
         }
 

@@ -124,8 +124,11 @@ namespace Common.Tests
         {
             Assert.Equal(Application.StartupPath + "\\Config\\", PublicConfig.ConfigDir);
             Assert.Equal(Application.StartupPath + "\\7za.exe", PublicConfig.UnzipFilePath);
-            Assert.Contains("/Microsoft.ScriptingMetadata.dll?", PublicConfig.MicrosoftScriptingMetadataUrlPath);
-            Assert.Contains("/CloseFIPS.exe?", PublicConfig.CloseFIPSUrl);
+            // Programs and their MD5 come over TLS.
+            Assert.StartsWith("https://files.example/dl/client/1.241.0.0/md/Microsoft.ScriptingMetadata.dll?", PublicConfig.MicrosoftScriptingMetadataUrlPath);
+            Assert.StartsWith("https://files.example/dl/client/1.241.0.0/nfp/CloseFIPS.exe?", PublicConfig.CloseFIPSUrl);
+            Assert.StartsWith("https://files.example/dl/client/1.245.0.0/ff/ffmpeg.7z?", PublicConfig.FFMPEGUpdateUrlPath);
+            Assert.Matches(PublicConfig.DownloadUrlStart, "https://upos.example/v.flv");
 
             Assert.Matches("^[0-9]+$", PublicConfig.Random);
             Assert.NotEqual(PublicConfig.Random, PublicConfig.Random);

@@ -74,7 +74,7 @@ namespace Common.Tests
             Assert.Equal("TitlePPart", NewC.GetFileName(new BiliPInfo { Name = "Title", PName = "Part", P = 1 }));
             Assert.Equal("3PIntro", NewC.GetFileName(new BiliPInfo { Name = "Intro", PName = "Intro", P = 3 }));
 
-            Assert.Equal(@"/d\(TitlePPart)(100).flv", NewC.GetFilePath(1, "Title", "Part", 100, "mp4", "/d"));
+            Assert.Equal(@"/d\(TitlePPart)(100).mp4", NewC.GetFilePath(1, "Title", "Part", 100, "mp4", "/d"));
             Assert.Equal(PublicConfig.DownloadDir + @"\(1P" + new string('x', 50) + ")(7).flv", NewC.GetFilePath(1, new string('x', 60), "1.bat", 7, "flv"));
 
             var pinfo = new BiliPInfo { Av = 100, P = 2, Cid = 300, Type = "FLV" };
