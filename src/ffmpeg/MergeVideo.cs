@@ -164,6 +164,8 @@ namespace Common.ffmpeg
 
                             process.WaitForExit();
 
+                            isError = process.ExitCode != 0;
+
                             process.Close();
 
                             //合并后的文件为空时重新合并，最多5次
@@ -218,6 +220,8 @@ namespace Common.ffmpeg
 
                         process.WaitForExit();
 
+                        isError = process.ExitCode != 0;
+
                         process.Close();
 
                         CompleteMerge();
@@ -244,6 +248,9 @@ namespace Common.ffmpeg
             if (isComplete) return;
 
             isComplete = true;
+
+            // A converter that failed leaves the target and the sources as they were.
+            if (isError) return;
 
             try
             {

@@ -204,6 +204,19 @@ namespace Common.Tests
             Assert.Equal("audio\nvideo", string.Join("\n", SortedStreams(saved)));
             Assert.False(File.Exists(video));
             Assert.False(File.Exists(audio));
+
+            // A converter that fails after writing part of its output keeps the tracks.
+            video = Video("video.mp4");
+            audio = Make("audio.m4a", "-f lavfi -i sine=duration=1 -c:a aac");
+            WithConverter("out=\"${@: -1}\"; echo partial > \"${out//\\\\//}\"; exit 1", () =>
+            {
+                job = new MergeVideo(new List<string> { video, audio }, Path.Combine(dir, "failed.mp4"), true);
+                job.Start();
+                WaitFor(() => job.isComplete);
+            });
+            Assert.True(job.isError);
+            Assert.False(File.Exists(Path.Combine(dir, "failed.mp4")));
+            Assert.True(File.Exists(video) && File.Exists(audio));
         }
 
         private static string[] SortedStreams(string path)
