@@ -14,8 +14,10 @@ namespace Common.Tests
     /// <summary>
     /// Jobs 15, 18 and 23 to 26: the ffmpeg wrappers and the danmaku download, on small media made
     /// with ffmpeg's lavfi sources. The wrappers start the stand-in OrderExe/ffmpeg.exe.
+    /// GenMp3File's error text comes from Language, whose first call reads the language choice:
+    /// the fixture writes that choice before it.
     /// </summary>
-    public class MediaTests
+    public class MediaTests : IClassFixture<LanguageFixture>
     {
         private readonly string dir = Path.Combine(Application.StartupPath, "Media", Guid.NewGuid().ToString("N"));
 
