@@ -202,7 +202,7 @@ namespace Common
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object GetText(int o)
         {
-            return kq91sNYB8Aym3xoumo.MAH2x2cC0ut0C6aC7y.rY27bAGL6g(o);
+            return Obfuscation.StringTable.Get(o);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -318,7 +318,7 @@ namespace Common
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void InitializeRuntime()
         {
-            LGhDNtnqWfGyu5rAX7.T2CB1UuTDSBTYundJ9.O7bFSpuzpPN4g();
+            Obfuscation.RuntimeInit.Initialize();
         }
 
     }

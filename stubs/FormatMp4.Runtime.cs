@@ -4,6 +4,6 @@ namespace Common.ffmpeg
 {
     public partial class FormatMp4
     {
-        static partial void BayuRbHbP3rO8PoX98W(FormatMp4 o);
+        static partial void InitializeRuntime(FormatMp4 instance);
     }
 }

@@ -1,9 +1,9 @@
 // Stand-in for the obfuscator's start-up hook (called by Language.InitializeRuntime); it does nothing.
-namespace LGhDNtnqWfGyu5rAX7
+namespace Obfuscation
 {
-    internal static class T2CB1UuTDSBTYundJ9
+    internal static class RuntimeInit
     {
-        internal static void O7bFSpuzpPN4g()
+        internal static void Initialize()
         {
         }
     }

@@ -154,7 +154,7 @@ namespace Common.ffmpeg
 
 		private static string GetString(int id)
 		{
-			return (string)kq91sNYB8Aym3xoumo.MAH2x2cC0ut0C6aC7y.rY27bAGL6g(id);
+			return Obfuscation.StringTable.Get(id);
 		}
 	}
 }

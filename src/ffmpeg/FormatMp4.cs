@@ -29,7 +29,7 @@ namespace Common.ffmpeg
             this.ffmpegPath = PublicConfig.FFMPEGFilePath;
             this.totalDuration = 0L;
             this.process = new Process();
-            BayuRbHbP3rO8PoX98W(this);
+            InitializeRuntime(this);
 
             var newFilePath = _fromFilePath + GetString(91710);
             //添加判断，是为了在目的文件已存在时，要先把已存在的目的文件删除掉
@@ -170,7 +170,7 @@ namespace Common.ffmpeg
 
         private static string GetString(int id)
         {
-            return (string)kq91sNYB8Aym3xoumo.MAH2x2cC0ut0C6aC7y.rY27bAGL6g(id);
+            return Obfuscation.StringTable.Get(id);
         }
     }
 }

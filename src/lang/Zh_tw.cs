@@ -27,10 +27,8 @@ namespace Common.lang
         /// </summary>
         internal static string GetString(int id)
         {
-            // The cast throws InvalidCastException if the returned object is not a string, while a
-            // null result passes through as null. As a value, null is stored without complaint. As
-            // a key, null makes Add throw.
-            return (string)kq91sNYB8Aym3xoumo.MAH2x2cC0ut0C6aC7y.rY27bAGL6g(id);
+            // A null result is stored without complaint as a value; as a key, null makes Add throw.
+            return Obfuscation.StringTable.Get(id);
         }
     }
 }
