@@ -78,7 +78,6 @@ namespace Common
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static string GETONLINE(object data, object cookie, string UserAgent = "")
         {
-            #region ----/new_
             // -----------------------
             // 根据URL发送GET类型请求
             //------------------------
@@ -113,12 +112,10 @@ namespace Common
             return client.Execute(request).Content;
 
 
-            #endregion
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static string POSTONLINE(object url, object Data, object cookie)
         {
-            #region ----/new
             // -----------------------
             // 根据URL发送POST类型请求
             //------------------------
@@ -143,7 +140,6 @@ namespace Common
             restRequest.AddParameter("data", Data, ParameterType.RequestBody);
 
             return restClient.Execute(restRequest).Content;
-            #endregion
         }
 
         #region String
@@ -241,12 +237,10 @@ namespace Common
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static int ConvertDateTimeInt(DateTime time)
         {
-            #region ----/new
             DateTime baseDT = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
             TimeSpan tsp = time - baseDT;
             int mktime = (int)tsp.TotalSeconds;
             return mktime;
-            #endregion
         }
 
         /// <summary>
@@ -257,7 +251,6 @@ namespace Common
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static DateTime GetTime(string timeStamp)
         {
-            #region ----/new
             long ticks;
             TimeSpan toNow;
             DateTime dt = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
@@ -265,7 +258,6 @@ namespace Common
             toNow = new TimeSpan(ticks);
 
             return dt.Add(toNow);
-            #endregion
         }
         /// <summary>
         /// 获取文件版本
@@ -297,7 +289,6 @@ namespace Common
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string GetMD5HashFromFile(string fileName, bool retError = false)
         {
-            #region ----/new
             try
             {
                 FileStream file = new FileStream(fileName, System.IO.FileMode.Open);
@@ -321,7 +312,6 @@ namespace Common
                 return string.Empty;
             }
 
-            #endregion
         }
         /// <summary>
         /// MD5获取
@@ -332,21 +322,17 @@ namespace Common
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string GetMd5(string str, bool code)
         {
-            #region ----/new
             return code ? GetMd5(str).ToUpper().Substring(8, 16) : GetMd5(str).ToUpper();
-            #endregion
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static string GetMd5(object str)
         {
-            #region ----/new
             var bytes = Encoding.GetEncoding("utf-8").GetBytes((string)str);
             var md5 = new MD5CryptoServiceProvider();
             var md5Val = md5.ComputeHash(bytes);
             var md5Str = md5Val.Aggregate(string.Empty, (current, val) => current + val.ToString("x2"));
             return md5Str;
 
-            #endregion
         }
         /// <summary>
         /// 强制杀死进程
@@ -355,7 +341,6 @@ namespace Common
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void KillProcess(string Name)
         {
-            #region ----/new
             Process[] p = Process.GetProcesses();
             for (int i = 0; i < p.Length; i++)
             {
@@ -374,7 +359,6 @@ namespace Common
                 }
             }
 
-            #endregion
         }
         /// <summary>
         /// 写入下载错误日志
@@ -484,7 +468,6 @@ namespace Common
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string ToGB2312(string str)
         {
-            #region ----/new
             //匹配出源码中所有 \uXXXX 形式的转义字符.
             MatchCollection mc = Regex.Matches(str, @"\\u([0-9a-f]{2})([0-9a-f]{2})", RegexOptions.IgnoreCase | RegexOptions.Compiled);
 
@@ -503,7 +486,6 @@ namespace Common
             }
 
             return str.Replace("&#", String.Empty);
-            #endregion
         }
 
 
@@ -515,7 +497,6 @@ namespace Common
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string Get302Url(string Url)
         {
-            #region ----/new
             try
             {
                 var mHttpWebRequest = (HttpWebRequest)WebRequest.Create(Url);
@@ -530,7 +511,6 @@ namespace Common
             {
                 return "";
             }
-            #endregion
         }
         #region 解密加密
         /// <summary>
@@ -704,7 +684,6 @@ namespace Common
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string FormatSize(double len)
         {
-            #region ----/new
             var units = new string[] { "B", "KB", "MB", "GB" };
             var i = 0;
 
@@ -715,7 +694,6 @@ namespace Common
             }
 
             return $"{len} {units[i]}";
-            #endregion
         }
         /// <summary>
         /// 获取干净文件名
@@ -725,7 +703,6 @@ namespace Common
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string FormatFileName(string Name)
         {
-            #region ----/new
 
             var bue = HttpUtility.HtmlDecode(Name);
 
@@ -737,12 +714,10 @@ namespace Common
 
             return ret;
 
-            #endregion
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string GetFilePath(double P, string Name, string PName, int Av, string Extension, string dirPath = "")
         {
-            #region ----/new
             bool b = Regex.IsMatch(PName, "[0-9]{1,}.bat");
             if (b)
             {
@@ -763,7 +738,6 @@ namespace Common
                 PName = PName.Substring(0, 40);
             }
             return string.Format(@"{0}\({1})({2}).{4}", string.IsNullOrEmpty(dirPath) ? PublicConfig.DownloadDir : dirPath, GetFileName(P, Name, PName), Av, P, Extension);
-            #endregion
         }
         /// <summary>
         /// 获取文件大小
@@ -773,7 +747,6 @@ namespace Common
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static long GetFileLength(string Url)
         {
-            #region ----/old
             HttpWebRequest p;
             WebResponse resp;
             long l;
@@ -802,7 +775,6 @@ namespace Common
                 l = 0;
             }
             return l;
-            #endregion
         }
 
         static readonly Dictionary<string, long> TempCache = new Dictionary<string, long>();
@@ -813,7 +785,6 @@ namespace Common
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool RegProtocol()
         {
-            #region ----/new
             try
             {
                 var classesRoot = Registry.ClassesRoot;
@@ -843,7 +814,6 @@ namespace Common
             {
                 return false;
             }
-            #endregion
         }
         /// <summary>
         /// 判断FFMPEG环境是否就绪
@@ -934,18 +904,15 @@ namespace Common
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string GetFileName(BiliPInfo Info)
         {
-            #region ----/new
             if (!Info.Name.Contains(Info.PName))
             {
                 return Info.Name + "P" + Info.PName;
             }
             return Info.Name.StartsWith(Info.P + "P") ? Info.Name : Info.P + "P" + Info.Name;
-            #endregion
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string GetFileName(double p, string name, string pName)
         {
-            #region ----/new09
             if (name.Contains(pName))
             {
                 if (name.StartsWith(p + "P"))
@@ -968,7 +935,6 @@ namespace Common
 
                 return na;
             }
-            #endregion
 
 
         }
@@ -979,9 +945,7 @@ namespace Common
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string GetTempFilePath(BiliPInfo Pinfo)
         {
-            #region ----/new
             return string.Format(@"{0}\{1}\{2}.{3}.{4}", PublicConfig.TempDir, Pinfo.Av, Pinfo.P, Pinfo.Cid, Pinfo.Type.ToString().ToLower());
-            #endregion
         }
 
         /// <summary>
@@ -992,7 +956,6 @@ namespace Common
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string GetProvinces(string name)
         {
-            #region ----/new10
             if (name.Contains("黑龙江"))
             {
                 name = PinYinConverter.Get("黑龙江省");
@@ -1015,7 +978,6 @@ namespace Common
             }
 
             return name;
-            #endregion
         }
 
         /// <summary>
@@ -1069,7 +1031,6 @@ namespace Common
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static ImageSource ChangeBitmapToImageSource(Bitmap bitmap)
         {
-            #region ----/new
             try
             {
                 var hBitmap = bitmap.GetHbitmap();
@@ -1082,7 +1043,6 @@ namespace Common
             {
                 return null;
             }
-            #endregion
         }
         /// <summary>
         /// 图片转换
@@ -1093,7 +1053,6 @@ namespace Common
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static ImageSource ChangeBitmapToImageSource(string filePath, bool delFile = true)
         {
-            #region ----/new
             Bitmap bitmap = Image.FromFile(filePath) as Bitmap;
 
             IntPtr hBitmap = bitmap.GetHbitmap();
@@ -1116,7 +1075,6 @@ namespace Common
 
 
             return newSource;
-            #endregion
         }
 
         /// <summary>
@@ -1139,7 +1097,6 @@ namespace Common
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string FormatSecondToHHmmss(int second)
         {
-            #region ----/new
             var ts = new TimeSpan(0, 0, second);
             string time;
             if (ts.Hours > 0)
@@ -1155,7 +1112,6 @@ namespace Common
                 time = string.Format("{0:00}", ts.Seconds);
             }
             return time;
-            #endregion
         }
 
         /// <summary>
@@ -1373,7 +1329,6 @@ namespace Common
         public static string GetBase64FromImage(Bitmap bmp)
         {
 
-            #region ----/new
 
 
 
@@ -1395,7 +1350,6 @@ namespace Common
                 throw new Exception("BASE64编码失败");
             }
             return strbaser64;
-            #endregion
         }
 
     }
