@@ -26,22 +26,22 @@ namespace Common
             {
                 // The display key is built from a format text with the type as slot 0 and av as
                 // slot 1, so one type/av pair always maps to one history entry.
-                string text = (string)FormatText(GetText(252), type, (object)av);
-                if (!PublicVar.Histroy.ContainsKey(text))
+                string key = FormatText(GetText(252), type, av);
+                if (!PublicVar.Histroy.ContainsKey(key))
                 {
-                    PublicVar.Histroy.Add(text, value);
+                    PublicVar.Histroy.Add(key, value);
                 }
                 else
                 {
-                    PublicVar.Histroy[text] = value;
+                    PublicVar.Histroy[key] = value;
                 }
                 // Remove is repeated until it returns false so every copy of the key is dropped
                 // before it is put back at index 0, keeping the list newest first with no
                 // duplicates.
-                while (PublicVar.HistoryList.Remove(text))
+                while (PublicVar.HistoryList.Remove(key))
                 {
                 }
-                PublicVar.HistoryList.Insert(0, text);
+                PublicVar.HistoryList.Insert(0, key);
                 // This removes an entry equal to the stored value rather than the key; only the
                 // first match is removed.
                 if (PublicVar.HistoryList.Contains(value))
@@ -53,9 +53,9 @@ namespace Common
                 // the list and the map.
                 if (GetCount(PublicVar.HistoryList) > 100)
                 {
-                    string text2 = PublicVar.HistoryList[GetCount(PublicVar.HistoryList) - 1];
-                    PublicVar.Histroy.Remove(text2);
-                    PublicVar.HistoryList.Remove(text2);
+                    string oldest = PublicVar.HistoryList[GetCount(PublicVar.HistoryList) - 1];
+                    PublicVar.Histroy.Remove(oldest);
+                    PublicVar.HistoryList.Remove(oldest);
                 }
                 // Any failure in building the key, updating the collections or saving is
                 // swallowed, so a caller never learns that an entry was not kept.
@@ -100,10 +100,10 @@ namespace Common
                 string text;
                 // The map and the order list go to two separate files; if the second write fails
                 // the first is already written, and the error is swallowed.
-                text = (string)ToJson(PublicVar.Histroy);
+                text = ToJson(PublicVar.Histroy);
                 NewC.CheckDownloadDir(PublicConfig.HistoryPath);
                 WriteText(PublicConfig.HistoryPath, text, GetEncoding());
-                text = (string)ToJson(PublicVar.HistoryList);
+                text = ToJson(PublicVar.HistoryList);
                 WriteText(PublicConfig.HistoryListPath, text, GetEncoding());
             }
             catch
@@ -113,23 +113,21 @@ namespace Common
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object GetText(int o)
+        internal static string GetText(int id)
         {
-            return Obfuscation.StringTable.Get(o);
+            return Obfuscation.StringTable.Get(id);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object FormatText(object o, object p, object p2)
+        internal static string FormatText(string format, object arg0, object arg1)
         {
-            return string.Format((string)o, p, p2);
+            return string.Format(format, arg0, arg1);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static int GetCount(object o)
+        internal static int GetCount(List<string> list)
         {
-            // Throws if given anything but a List<string>; this is caught only where the caller
-            // has its own try.
-            return ((List<string>)o).Count;
+            return list.Count;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -139,33 +137,33 @@ namespace Common
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void ClearDictionary(object o)
+        internal static void ClearDictionary(Dictionary<string, string> dictionary)
         {
-            ((Dictionary<string, string>)o).Clear();
+            dictionary.Clear();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void ClearList(object o)
+        internal static void ClearList(List<string> list)
         {
-            ((List<string>)o).Clear();
+            list.Clear();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object ToJson(object o)
+        internal static string ToJson(object value)
         {
-            return JsonToDictionary.ObjectToJson(o);
+            return JsonToDictionary.ObjectToJson(value);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object GetEncoding()
+        internal static System.Text.Encoding GetEncoding()
         {
             return System.Text.Encoding.UTF8;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void WriteText(object o, object p, object p2)
+        internal static void WriteText(string path, string text, System.Text.Encoding encoding)
         {
-            File.WriteAllText((string)o, (string)p, (System.Text.Encoding)p2);
+            File.WriteAllText(path, text, encoding);
         }
 
     }    

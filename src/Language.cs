@@ -66,9 +66,9 @@ namespace Common
                 {
                     // If the default table also lacks the key, the indexer throws and the catch
                     // returns an empty string.
-                    return (string)ReplaceText(languages[(string)GetSetting(GetAppSettings(), GetText(268))][Key], GetText(312), GetText(324));
+                    return ReplaceText(languages[GetSetting(GetAppSettings(), GetText(268))][Key], GetText(312), GetText(324));
                 }
-                return (string)ReplaceText(languages[PublicConfig.Language][Key], GetText(312), GetText(324));
+                return ReplaceText(languages[PublicConfig.Language][Key], GetText(312), GetText(324));
             }
             catch
             {
@@ -90,11 +90,11 @@ namespace Common
             zhTw = Common.lang.Zh_tw.Default;
             languages = new Dictionary<string, Dictionary<string, string>>
             {
-                { (string)GetText(298), zhCn },
-                { (string)GetText(392), zhHk },
-                { (string)GetText(406), zhTw },
-                { (string)GetText(420), enUs },
-                { (string)GetText(434), jaJp }
+                { GetText(298), zhCn },
+                { GetText(392), zhHk },
+                { GetText(406), zhTw },
+                { GetText(420), enUs },
+                { GetText(434), jaJp }
             };
             // Set last, so the first GetMsg call applies the files on top of the built-in tables
             // that are now in place.
@@ -116,7 +116,7 @@ namespace Common
                 {
                     // The saved language choice is read as the whole file text and replaces
                     // PublicConfig.Language as is.
-                    PublicConfig.Language = (string)ReadText(PublicConfig.LanguageSaveFile, GetEncoding());
+                    PublicConfig.Language = ReadText(PublicConfig.LanguageSaveFile, GetEncoding());
                 }
                 System.IO.DirectoryInfo directoryInfo = new System.IO.DirectoryInfo(PublicConfig.LanguageDir);
                 if (!DirectoryExists(directoryInfo))
@@ -127,7 +127,7 @@ namespace Common
                 }
                 else
                 {
-                    System.IO.FileInfo[] files = (System.IO.FileInfo[])GetFiles(directoryInfo);
+                    System.IO.FileInfo[] files = GetFiles(directoryInfo);
                     foreach (System.IO.FileInfo fileInfo in files)
                     {
                         // Only files with the expected extension are read, and one file name is
@@ -140,8 +140,8 @@ namespace Common
                         {
                             // The key is the lowercased file name with its extension cut out, so a
                             // file for a language name loads into that language's table.
-                            string key = (string)ToLower(ReplaceText(GetName(fileInfo), GetExtension(fileInfo), ""));
-                            string json = (string)ReadText(GetFullName(fileInfo), GetEncoding());
+                            string key = ToLower(ReplaceText(GetName(fileInfo), GetExtension(fileInfo), ""));
+                            string json = ReadText(GetFullName(fileInfo), GetEncoding());
                             // For a built-in language only keys it already has are overwritten;
                             // unknown keys in the file are ignored.
                             if (languages.ContainsKey(key))
@@ -166,17 +166,17 @@ namespace Common
                         {
                         }
                     }
-                    foreach (string item2 in languages.Keys)
+                    foreach (string languageName in languages.Keys)
                     {
                         // Only the default language table, already merged with any file overrides,
                         // is written back to the folder.
-                        if (StringEquals(item2, GetText(298)))
+                        if (StringEquals(languageName, GetText(298)))
                         {
-                            string text = (string)ToJson(languages[item2]);
+                            string text = ToJson(languages[languageName]);
                             // The JSON text is changed by a plain string replace before it is
                             // written.
-                            text = (string)ReplaceText(text, GetText(366), GetText(374));
-                            WriteText(ConcatText(PublicConfig.LanguageDir, GetText(386), item2, GetText(332)), text, GetEncoding());
+                            text = ReplaceText(text, GetText(366), GetText(374));
+                            WriteText(ConcatText(PublicConfig.LanguageDir, GetText(386), languageName, GetText(332)), text, GetEncoding());
                         }
                     }
                 }
@@ -192,7 +192,7 @@ namespace Common
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object GetAppSettings()
+        internal static System.Collections.Specialized.NameValueCollection GetAppSettings()
         {
             // A writable copy of the app settings, made once and kept for the life of the process;
             // writes to it change only the in-memory settings of the running process.
@@ -200,119 +200,119 @@ namespace Common
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object GetText(int o)
+        internal static string GetText(int id)
         {
-            return Obfuscation.StringTable.Get(o);
+            return Obfuscation.StringTable.Get(id);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetSetting(object o, object p, object p2)
+        internal static void SetSetting(System.Collections.Specialized.NameValueCollection settings, string key, string value)
         {
-            ((System.Collections.Specialized.NameValueCollection)o)[(string)p] = (string)p2;
+            settings[key] = value;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object GetSetting(object o, object p)
+        internal static string GetSetting(System.Collections.Specialized.NameValueCollection settings, string key)
         {
-            return ((System.Collections.Specialized.NameValueCollection)o)[(string)p];
+            return settings[key];
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object ReplaceText(object o, object p, object p2)
+        internal static string ReplaceText(string text, string oldValue, string newValue)
         {
             // Throws on a null source string, which happens when a looked-up setting or text is
             // missing.
-            return ((string)o).Replace((string)p, (string)p2);
+            return text.Replace(oldValue, newValue);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static bool FileExists(object o)
+        internal static bool FileExists(string path)
         {
-            return System.IO.File.Exists((string)o);
+            return System.IO.File.Exists(path);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object GetEncoding()
+        internal static Encoding GetEncoding()
         {
             return System.Text.Encoding.UTF8;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object ReadText(object o, object p)
+        internal static string ReadText(string path, Encoding encoding)
         {
-            return System.IO.File.ReadAllText((string)o, (System.Text.Encoding)p);
+            return System.IO.File.ReadAllText(path, encoding);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static bool DirectoryExists(object o)
+        internal static bool DirectoryExists(System.IO.DirectoryInfo directory)
         {
-            return ((System.IO.FileSystemInfo)o).Exists;
+            return directory.Exists;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void CreateDirectory(object o)
+        internal static void CreateDirectory(System.IO.DirectoryInfo directory)
         {
-            ((System.IO.DirectoryInfo)o).Create();
+            directory.Create();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object GetFiles(object o)
+        internal static System.IO.FileInfo[] GetFiles(System.IO.DirectoryInfo directory)
         {
-            return ((System.IO.DirectoryInfo)o).GetFiles();
+            return directory.GetFiles();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object GetExtension(object o)
+        internal static string GetExtension(System.IO.FileSystemInfo info)
         {
-            return ((System.IO.FileSystemInfo)o).Extension;
+            return info.Extension;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object ToLower(object o)
+        internal static string ToLower(string text)
         {
-            return ((string)o).ToLower();
+            return text.ToLower();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static bool NotEquals(object o, object p)
+        internal static bool NotEquals(string a, string b)
         {
-            return (string)o != (string)p;
+            return a != b;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object GetName(object o)
+        internal static string GetName(System.IO.FileSystemInfo info)
         {
-            return ((System.IO.FileSystemInfo)o).Name;
+            return info.Name;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static bool StringEquals(object o, object p)
+        internal static bool StringEquals(string a, string b)
         {
-            return (string)o == (string)p;
+            return a == b;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object GetFullName(object o)
+        internal static string GetFullName(System.IO.FileSystemInfo info)
         {
-            return ((System.IO.FileSystemInfo)o).FullName;
+            return info.FullName;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object ToJson(object o)
+        internal static string ToJson(object value)
         {
-            return JsonToDictionary.ObjectToJson(o);
+            return JsonToDictionary.ObjectToJson(value);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object ConcatText(object o, object p, object p2, object p3)
+        internal static string ConcatText(string a, string b, string c, string d)
         {
-            return (string)o + (string)p + (string)p2 + (string)p3;
+            return a + b + c + d;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void WriteText(object o, object p, object p2)
+        internal static void WriteText(string path, string text, Encoding encoding)
         {
-            System.IO.File.WriteAllText((string)o, (string)p, (System.Text.Encoding)p2);
+            System.IO.File.WriteAllText(path, text, encoding);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
