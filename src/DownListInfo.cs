@@ -72,15 +72,15 @@ namespace Common
                 Monitor.Enter(_lockList);
                 // Records count as the same task when their Pinfo serializes to identical JSON.
                 // Only the first match is used.
-                var Pinfo = _DownListInfoList.FindIndex((o =>
+                var index = _DownListInfoList.FindIndex((o =>
                     JsonToDictionary.ObjectToJson(o.Pinfo) == JsonToDictionary.ObjectToJson(Info.Pinfo)));
-                if (Pinfo < 0)
+                if (index < 0)
                 {
                     _DownListInfoList.Add(Info);
                 }
                 else
                 {
-                    _DownListInfoList[Pinfo] = Info;
+                    _DownListInfoList[index] = Info;
                 }
             }
             finally
@@ -88,7 +88,7 @@ namespace Common
                 Monitor.Exit(_lockList);
             }
             // The whole list is written out after the lock has been released; the save takes it again.
-            SvaeTaskInfoList();
+            SaveTaskInfoList();
         }
 
         /// <summary>
@@ -104,16 +104,16 @@ namespace Common
             try
             {
                 Monitor.Enter(_lockList);
-                var Pinfo = _DownListInfoList.FindIndex((o =>
+                var index = _DownListInfoList.FindIndex((o =>
                     JsonToDictionary.ObjectToJson(o.Pinfo) == JsonToDictionary.ObjectToJson(Info.Pinfo)));
                 // With no match, nothing is written, and finally still releases the lock.
-                if (Pinfo < 0)
+                if (index < 0)
                 {
                     return;
                 }
 
-                _DownListInfoList.RemoveAt(Pinfo);
-                SvaeTaskInfoList();
+                _DownListInfoList.RemoveAt(index);
+                SaveTaskInfoList();
             }
             catch
             {
@@ -128,7 +128,7 @@ namespace Common
         /// <summary>
         /// 保存设置的任务信息列表
         /// </summary>
-        private static void SvaeTaskInfoList()
+        private static void SaveTaskInfoList()
         {
             try
             {

@@ -325,9 +325,9 @@ namespace Common
             return code ? GetMd5(str).ToUpper().Substring(8, 16) : GetMd5(str).ToUpper();
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static string GetMd5(object str)
+        private static string GetMd5(string str)
         {
-            var bytes = Encoding.GetEncoding("utf-8").GetBytes((string)str);
+            var bytes = Encoding.GetEncoding("utf-8").GetBytes(str);
             var md5 = new MD5CryptoServiceProvider();
             var md5Val = md5.ComputeHash(bytes);
             var md5Str = md5Val.Aggregate(string.Empty, (current, val) => current + val.ToString("x2"));
@@ -502,9 +502,9 @@ namespace Common
                 var mHttpWebRequest = (HttpWebRequest)WebRequest.Create(Url);
                 mHttpWebRequest.Referer = Url;
                 mHttpWebRequest.AllowAutoRedirect = false;
-                var RequestStream = mHttpWebRequest.GetResponse();
-                using (RequestStream)
-                    return RequestStream.Headers["Location"] ?? "";
+                var response = mHttpWebRequest.GetResponse();
+                using (response)
+                    return response.Headers["Location"] ?? "";
                 
             }
             catch
@@ -641,10 +641,10 @@ namespace Common
             try
             {
                 //把字符串放到byte数组中
-                byte[] keyArr = Encoding.Default.GetBytes(original);
+                byte[] originalBytes = Encoding.Default.GetBytes(original);
                 //建立加密对象的密钥
-                byte[] me = Encoding.Default.GetBytes(key);
-                return Convert.ToBase64String(Encrypt(keyArr, me));
+                byte[] keyBytes = Encoding.Default.GetBytes(key);
+                return Convert.ToBase64String(Encrypt(originalBytes, keyBytes));
             }
             catch (Exception ex)
             {
@@ -665,10 +665,10 @@ namespace Common
             try
             {
                 //把字符串放到byte数组中
-                byte[] keyArr = Convert.FromBase64String(encrypted);
+                byte[] encryptedBytes = Convert.FromBase64String(encrypted);
                 //建立加密对象的密钥
-                byte[] me = Encoding.Default.GetBytes(key);
-                return encoding.GetString(Decrypt(keyArr, me));
+                byte[] keyBytes = Encoding.Default.GetBytes(key);
+                return encoding.GetString(Decrypt(encryptedBytes, keyBytes));
             }
             catch
             {
@@ -704,13 +704,13 @@ namespace Common
         public static string FormatFileName(string Name)
         {
 
-            var bue = HttpUtility.HtmlDecode(Name);
+            var decoded = HttpUtility.HtmlDecode(Name);
 
             var invalidChars = new string[] { "/", "\\", ":", "*", "?", "\"", "<", ">", "|" };
 
-            var bue1 = invalidChars.Aggregate(bue, (current, item) => current.Replace(item, ""));
+            var cleaned = invalidChars.Aggregate(decoded, (current, item) => current.Replace(item, ""));
 
-            var ret = HttpUtility.HtmlDecode(bue1);
+            var ret = HttpUtility.HtmlDecode(cleaned);
 
             return ret;
 

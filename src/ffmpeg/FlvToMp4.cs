@@ -35,10 +35,10 @@ namespace Common.ffmpeg
 			targetFilePath = Path.ChangeExtension(fromFilePath, ".mp4");
 		}
 
-		private string BuildFileList(IEnumerable<string> o)
+		private string BuildFileList(IEnumerable<string> files)
 		{
 			var stringBuilder = new StringBuilder();
-			foreach (string current in o) { 
+			foreach (string current in files) { 
 				stringBuilder.Append("file '" + current + "'" + Environment.NewLine);
 			}
 			return stringBuilder.ToString();
@@ -88,17 +88,17 @@ namespace Common.ffmpeg
 			{
 				try
 				{
-					string text = this.process.StandardError.ReadLine();
-					if (text != null)
+					string line = this.process.StandardError.ReadLine();
+					if (line != null)
 					{
-						MatchCollection matchCollection = Regex.Matches(text.ToLower(), "duration(.{0,15}),");
+						MatchCollection matchCollection = Regex.Matches(line.ToLower(), "duration(.{0,15}),");
 						if (matchCollection.Count > 0)
 						{
 							// The first match inside "duration...," sets the total used as the
 							// divisor for every later "time=" line.
 							totalDuration = ToTimestamp(matchCollection[0].Groups[1].Value);
 						}
-						matchCollection = Regex.Matches(text.ToLower(), "time=(.{0,15})");
+						matchCollection = Regex.Matches(line.ToLower(), "time=(.{0,15})");
 						if (matchCollection.Count > 0)
 						{
 							long current = ToTimestamp(matchCollection[0].Groups[1].Value);

@@ -46,10 +46,10 @@ namespace Common.ffmpeg
             this.sourceFilePath = _fromFilePath;
         }
 
-        private string JoinArguments(List<string> o)
+        private string JoinArguments(List<string> arguments)
         {
             var builder = new StringBuilder();
-            foreach (var item in o)
+            foreach (var item in arguments)
             {
                 builder.Append(GetString(91730) + item + GetString(91746));
             }
@@ -161,10 +161,10 @@ namespace Common.ffmpeg
             this.isExit = true;
         }
 
-        private long ToTimestamp(string o)
+        private long ToTimestamp(string value)
         {
-            o = GetString(91996) + o;
-            var time = Convert.ToDateTime(o);
+            value = GetString(91996) + value;
+            var time = Convert.ToDateTime(value);
             return NewC.ConvertDateTimeInt(time.AddHours(8));
         }
 

@@ -68,8 +68,8 @@ namespace Common.ffmpeg
                 // Block until the tool exits so the output length check reads a finished file.
                 process.WaitForExit();
                 process.Close();
-                long num = 0L;
-                if (isOutputComplete(out num))
+                long outputSeconds = 0L;
+                if (isOutputComplete(out outputSeconds))
                 {
                     progress = 100f;
                     isComplete = true;
@@ -77,7 +77,7 @@ namespace Common.ffmpeg
                 else
                 {
                     // {0} is the source length and {1} the output length, both in seconds.
-                    errStr = Language.GetMsg("50138").Replace("{0}", totalSeconds.ToString()).Replace("{1}", num.ToString());
+                    errStr = Language.GetMsg("50138").Replace("{0}", totalSeconds.ToString()).Replace("{1}", outputSeconds.ToString());
                     isError = true;
                     isComplete = true;
                 }
@@ -92,15 +92,15 @@ namespace Common.ffmpeg
 
         private void monitor()
         {
-            long num = 0L;
+            long seconds = 0L;
             // Keeps reading until run sets isComplete. Any read or parse failure, such as a null
             // line at end of stream, is swallowed and the loop retries after 10 ms.
             while (!isComplete)
             {
                 try
                 {
-                    string text = process.StandardError.ReadLine();
-                    MatchCollection matchCollection = Regex.Matches(text.ToLower(), "duration\\:\\s*((\\d{2}\\:?)+)");
+                    string line = process.StandardError.ReadLine();
+                    MatchCollection matchCollection = Regex.Matches(line.ToLower(), "duration\\:\\s*((\\d{2}\\:?)+)");
                     if (matchCollection.Count > 0)
                     {
                         // The duration line must be seen before time lines give a meaningful
@@ -108,12 +108,12 @@ namespace Common.ffmpeg
                         // NaN rather than throwing.
                         totalSeconds = toSeconds(matchCollection[0].Groups[1].Value);
                     }
-                    MatchCollection matchCollection2 = Regex.Matches(text.ToLower(), "time\\=\\s*((\\d{2}[\\:\\.]?)+)");
-                    if (matchCollection2.Count > 0)
+                    MatchCollection timeMatches = Regex.Matches(line.ToLower(), "time\\=\\s*((\\d{2}[\\:\\.]?)+)");
+                    if (timeMatches.Count > 0)
                     {
-                        num = toSeconds(matchCollection2[0].Groups[1].Value);
-                        progress = (float)num / (float)totalSeconds * 100f;
-                        progressStr = string.Format("{0}/{1} {2}%", num, totalSeconds, progress);
+                        seconds = toSeconds(timeMatches[0].Groups[1].Value);
+                        progress = (float)seconds / (float)totalSeconds * 100f;
+                        progressStr = string.Format("{0}/{1} {2}%", seconds, totalSeconds, progress);
                     }
                 }
                 catch
@@ -123,17 +123,17 @@ namespace Common.ffmpeg
             }
         }
 
-        private bool isOutputComplete(out long num)
+        private bool isOutputComplete(out long outputSeconds)
         {
-            num = getOutputDuration();
+            outputSeconds = getOutputDuration();
             // If either length is unknown (0), the check cannot be made and the output counts as
             // complete.
-            if (num <= 0 || totalSeconds <= 0)
+            if (outputSeconds <= 0 || totalSeconds <= 0)
             {
                 return true;
             }
             // Fails below 70%: 60 of 100 s is 60% and fails, while 70 of 100 s passes.
-            return !((float)num / (float)totalSeconds * 100f < 70f);
+            return !((float)outputSeconds / (float)totalSeconds * 100f < 70f);
         }
 
         private long getOutputDuration()

@@ -107,12 +107,12 @@ namespace Common.ffmpeg
             totalSize /= 1024; //换算单位为KB
         }
 
-        private string GetFFmpegfileInfo(List<string> o)
+        private string GetFFmpegfileInfo(List<string> files)
         {
             var sb = new StringBuilder();
             // Each entry is written as "file '<path>'", quoted so that the concat list format reads
             // a "\" or a space in the path as it is.
-            foreach (var item in o) sb.Append("file '" + item + "'" + Environment.NewLine);
+            foreach (var item in files) sb.Append("file '" + item + "'" + Environment.NewLine);
 
             return sb.ToString();
         }
