@@ -43,10 +43,9 @@ namespace Common
             }
             catch (Exception ex)
             {
-                var error = ex.ToString();
                 if (retError)
                 {
-                    return "" + error;
+                    return ex.ToString();
                 }
                 return "";
             }
@@ -67,10 +66,9 @@ namespace Common
             }
             catch (Exception ex)
             {
-                var error = ex.ToString();
                 if (retError)
                 {
-                    return "" + error;
+                    return ex.ToString();
                 }
                 return "";
             }
@@ -156,14 +154,6 @@ namespace Common
         {
             try
             {
-                if (tou == "")
-                {
-                    tou = "";
-                }
-                if (wei == "")
-                {
-                    wei = "";
-                }
                 shuju = "" + shuju + "";
 
                 var first = shuju.Substring(shuju.IndexOf(tou, StringComparison.Ordinal), shuju.Length - shuju.IndexOf(tou, StringComparison.Ordinal));
@@ -197,14 +187,6 @@ namespace Common
         {
             try
             {
-                if (tou == "")
-                {
-                    tou = "";
-                }
-                if (wei == "")
-                {
-                    wei = "";
-                }
                 data = "" + data + "";
 
                 var first = data.Substring(data.LastIndexOf(tou, StringComparison.Ordinal), data.Length - data.LastIndexOf(tou, StringComparison.Ordinal));
@@ -1230,7 +1212,7 @@ namespace Common
                 str_HardDiskName = str_HardDiskName.Substring(0, 1);
 
             }
-            long totalSize = 2147483647;
+            long totalSize = int.MaxValue;
             str_HardDiskName = str_HardDiskName.ToUpper() + ":\\";
             DriveInfo[] drives = DriveInfo.GetDrives();
             foreach (DriveInfo drive in drives)
@@ -1252,7 +1234,7 @@ namespace Common
             {
                 str_HardDiskName = str_HardDiskName.Substring(0, 1);
             }
-            long freeSpace = 2147483647;
+            long freeSpace = int.MaxValue;
             str_HardDiskName = str_HardDiskName.ToUpper() + ":\\";
             DriveInfo[] drives = DriveInfo.GetDrives();
             foreach (DriveInfo drive in drives)
@@ -1307,7 +1289,7 @@ namespace Common
                 }
                 catch (Exception ex)
                 {
-                    Console.Write("" + ex.Message);
+                    Console.Write(ex.Message);
                 }
             }
             catch
