@@ -74,15 +74,15 @@ namespace Common
             }
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static string GETONLINE(object data, object cookie, string UserAgent = "")
+        private static string GETONLINE(object url, object cookie, string UserAgent = "")
         {
             // -----------------------
             // 根据URL发送GET类型请求
             //------------------------
 
-            RestClient client = new RestClient(data.ToString()) { UserAgent = UserAgent != "" ? UserAgent : PublicConfig.HTTP_UserAgent, ReadWriteTimeout = 15000, Timeout = 15000 };
+            RestClient client = new RestClient(url.ToString()) { UserAgent = UserAgent != "" ? UserAgent : PublicConfig.HTTP_UserAgent, ReadWriteTimeout = 15000, Timeout = 15000 };
 
-            Uri u = new Uri(data.ToString());
+            Uri u = new Uri(url.ToString());
             RestRequest request = new RestRequest(Method.GET);
             request.AddHeader("Cache-Control", "no-cache");
             request.AddHeader("Referer", u.Scheme + "://" + u.Host);

@@ -7,7 +7,7 @@ namespace Common
         /// <summary>
         /// Fills the tables from GB2312: pyValue holds the code of the first character of each
         /// syllable's run in the level-1 block (B0A1 to D7F9), which is ordered by pinyin; tbName
-        /// holds every character of the level-2 block (D8A1 to F7FE), and pyddd its pinyin.
+        /// holds every character of the level-2 block (D8A1 to F7FE), and tbPinYin its pinyin.
         /// </summary>
         static PinYinConverter()
         {
@@ -75,7 +75,7 @@ namespace Common
                 "觥觫觯訾謦靓雩雳雯霆霁霈霏霎霪霭霰霾龀龃龅龆龇龈龉龊龌黾鼋鼍隹隼隽雎雒瞿雠銎銮鋈錾鍪鏊鎏鐾鑫鱿鲂鲅鲆鲇鲈稣鲋鲎鲐鲑鲒鲔鲕鲚鲛鲞鲟鲠鲡鲢鲣鲥鲦鲧鲨鲩鲫鲭鲮鲰鲱鲲鲳鲴鲵鲶鲷鲺鲻鲼鲽鳄鳅鳆鳇鳊鳋" +
                 "鳌鳍鳎鳏鳐鳓鳔鳕鳗鳘鳙鳜鳝鳟鳢靼鞅鞑鞒鞔鞯鞫鞣鞲鞴骱骰骷鹘骶骺骼髁髀髅髂髋髌髑魅魃魇魉魈魍魑飨餍餮饕饔髟髡髦髯髫髻髭髹鬈鬏鬓鬟鬣麽麾縻麂麇麈麋麒鏖麝麟黛黜黝黠黟黢黩黧黥黪黯鼢鼬鼯鼹鼷鼽鼾齄"
                 ).ToCharArray(), c => c.ToString());
-            pyddd = (
+            tbPinYin = (
                 "Chu Qi Wu Gai Nian Sa Pi Gen Cheng Ge Nao E Gun Yu Pie Bi Tuo Yao Yao Zhi Di Xin Yin Kui Yu Gao Tao Zhu Ji Nai Nie Ji Qi Mi Bei Se Gu Ze She Cuo Yan Jue Si Ye Yan Fang Po Gui Kui Bian Ze Gua You Dao Yi Wen Jing Ku Gui Kai La Ji Yan Wan Kuai Piao Jue Qiao Huo Yi Jiong Wang Ren Ding Zhang Le Sa Yi Mu Ren Yu Pi Ya Wa Wu Chang Chen Kang Zhu Ning Ka You Yi Gou " +
                 "Tong Tuo Ni Jia Ji Er You Kua Kan Zhu Yi Tiao Chai Jiao Nong Mou Chou Yan Li Qiu Li Yu Ping Yong Si Feng Qian Ruo Pai Zhuo Shu Luo Wo Bi Ti Guan Kong Ju Fen Yan Xie Ji Wei Zong Lv Tang Bin Nuo Chi Xi Jing Jian Jiao Jiu Tong Xuan Dan Tong Tun She Qian Zu Yue Cuan Di Xi Xun Hong Guo Chan Kui Bao Pu Hong Fu Fu Su Si Tou Yan Bo Gun Mao Xie Luan Pou Bing Ying Luo Lei Bing Hu Lie Xian " +
                 "Song Mi Zhong Ming Yan Jie Hong Shan Ou Ju Ne Gu He Di Zhao Qu Yi Kuang Lei Gua Jie Hui Shen Gou Quan Zheng Hun Xu Qiao Gao Kuang Ei Zou Zhuo Wei Yu Shen Chan Sui Chen Jian Xue Ye E Yu Xuan An Di Zi Pian Mo Dang Su Shi Mi Zhe Jian Zen Qiao Jue Yan Zhan Chen Jie Jin Fu Wu Qian Jing Ban Yan Zuo Bei Xing Gai Zhi Nie Zou Chui Pi Wei Huang Wei Xi Han Qiong Kuang Mang Wu Fang Bing Pi Bei Ye " +

@@ -15,10 +15,10 @@ namespace Common
         private static readonly int[] pyValue;
         private static readonly string[] pyName;
         /// <summary>
-        /// tbName and pyddd are parallel: the pinyin of the character at tbName[i] is at pyddd[i].
+        /// tbName and tbPinYin are parallel: the pinyin of the character at tbName[i] is at tbPinYin[i].
         /// </summary>
         private static readonly string[] tbName;
-        private static readonly string[] pyddd;
+        private static readonly string[] tbPinYin;
 
         /// <summary>
         /// 获得第一个汉字的首字母
@@ -107,7 +107,7 @@ namespace Common
                 {
                     int Index = Array.IndexOf(tbName, ch.ToString());
                     // Characters not in tbName give an empty string, not the character itself.
-                    r = Index != -1 ? pyddd[Index] : String.Empty;
+                    r = Index != -1 ? tbPinYin[Index] : String.Empty;
                 }
             }
             return r;
